@@ -188,6 +188,7 @@ namespace Syvetix.Controls.HelpScreen
 																		  this.toolBar1});
 			this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
 			this.Name = "HelpScreen";
+			this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
 			this.Text = "Help";
 			this.Closing += new System.ComponentModel.CancelEventHandler(this.HelpScreen_Closing);
 			this.Load += new System.EventHandler(this.HelpScreen_Load);

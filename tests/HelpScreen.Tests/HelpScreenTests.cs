@@ -49,5 +49,29 @@ namespace Syvetix.Controls.HelpScreen.Tests
 			Assert.Equal("Use", root.Nodes[1].Text);
 			help.Dispose();
 		}
+
+		[Fact]
+		public void ToggleHelpDocksBesideTheFormAndRestoresIt()
+		{
+			this.write("intro.htm", "Introduction");
+			HelpScreen help = new HelpScreen(this.helpPath);
+			Form form = new Form();
+			form.StartPosition = FormStartPosition.Manual;
+			form.Bounds = new System.Drawing.Rectangle(300, 50, 600, 500);
+			form.Show();
+
+			help.ToggleHelp("intro", form);
+			Application.DoEvents();
+			Assert.True(help.Visible);
+			Assert.Equal(new System.Drawing.Point(230, 50), form.Location);
+			Assert.Equal(form.Right, help.Left);
+			Assert.Equal(form.Top, help.Top);
+
+			help.ToggleHelp("intro", form);
+			Assert.False(help.Visible);
+			Assert.Equal(new System.Drawing.Rectangle(300, 50, 600, 500), form.Bounds);
+			form.Dispose();
+			help.Dispose();
+		}
 	}
 }

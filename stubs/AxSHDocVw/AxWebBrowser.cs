@@ -126,7 +126,8 @@ namespace AxSHDocVw
 
 		private void load(string path)
 		{
-			this.view.Text = File.ReadAllText(path);
+			// Like the real browser, a missing file gives an error page.
+			this.view.Text = File.Exists(path) ? File.ReadAllText(path) : "The page cannot be found: " + path;
 			this.locationURL = "file:///" + path.Replace('\\', '/').TrimStart('/');
 			this.complete.Start();
 		}

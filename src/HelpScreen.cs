@@ -279,7 +279,7 @@ namespace Syvetix.Controls.HelpScreen
 			if(dockForm.WindowState != FormWindowState.Maximized)
 			{
 				//Calculate how far to the left your side docked windows can float
-				int sideDelta = (form.Width - (dockForm.Location.X + dockForm.Width + previewSize.Width));
+				int sideDelta = (form.Right - (dockForm.Location.X + dockForm.Width + previewSize.Width));
 				
 				//If the window has to move over, do this
 				if (sideDelta<0)
@@ -288,16 +288,16 @@ namespace Syvetix.Controls.HelpScreen
 					int shift = Math.Abs(sideDelta);
 
 					//If the window's location is not greater than the shift, it cannot just be moved
-					if(shift > dockForm.Location.X)
+					if(shift > dockForm.Location.X - form.X)
 					{
 						//But if the location of the window is less than the needed shift, move the location first.
 						//Then shrink the form
-						int delta = shift - dockForm.Location.X;
+						int delta = shift - (dockForm.Location.X - form.X);
 						// If the form is too close to the left edge to move far enough, it goes to
-						// x 0 and shrinks by the rest. Example: working width 1280, form at x 100
-						// and 900 wide: sideDelta is 1280 - (100 + 900 + 450) = -170, delta is 70,
-						// so the form ends 830 wide and the help window fills 830 to 1280.
-						dockForm.Location = new Point(0,dockForm.Location.Y);
+						// the working area's left edge and shrinks by the rest. Example: working width
+						// 1280, form at x 100 and 900 wide: sideDelta is 1280 - (100 + 900 + 450) = -170,
+						// delta is 70, so the form ends 830 wide and the help window fills 830 to 1280.
+						dockForm.Location = new Point(form.X,dockForm.Location.Y);
 						dockForm.Size = new Size(dockForm.Width - delta, dockForm.Height );
 					}
 					else
@@ -365,8 +365,10 @@ namespace Syvetix.Controls.HelpScreen
 			HelpTreeNode node = this.FindNodeWithID(docName);
 			if (node != null) 
 			{
-				// Selecting the node also raises AfterSelect, which navigates to that node's page.
+				// The node is selected without AfterSelect, which would navigate to its page again.
+				this.treeTOC.AfterSelect -= new System.Windows.Forms.TreeViewEventHandler(this.treeTOC_AfterSelect);
 				this.treeTOC.SelectedNode = node;
+				this.treeTOC.AfterSelect += new System.Windows.Forms.TreeViewEventHandler(this.treeTOC_AfterSelect);
 				this.Text = node.Text;
 			}
 			else
@@ -379,8 +381,13 @@ namespace Syvetix.Controls.HelpScreen
 		private void ieHelp_BeforeNavigate2(object sender, AxSHDocVw.DWebBrowserEvents2_BeforeNavigate2Event e)
 		{
 			// Only addresses that name an existing file get through; anything else, such as a web
-			// link, is cancelled and the contents are shown instead.
+			// link, is cancelled and the contents are shown instead. A link in a page comes as a file
+			// URL, which is checked as its path.
 			string newAddr = e.uRL.ToString();
+			if (newAddr.StartsWith("file:"))
+			{
+				newAddr = new Uri(newAddr).LocalPath;
+			}
 			bool fExists = File.Exists(newAddr);
 			if (!fExists) 
 			{
@@ -553,15 +560,15 @@ namespace Syvetix.Controls.HelpScreen
 			displayHelp();
 
 			// A helpPath ending in a separator doubles it here, e.g. "C:\help\" + "\" +
-			// "intro.htm"; this collapses it.
+			// "intro.htm"; this collapses it, keeping a network share's leading pair.
 			string[] searches = new string[] {"/", @"\"};
 			foreach (string s in searches) 
 			{
-				int idx = page.IndexOf(s + s);
+				int idx = page.IndexOf(s + s, 1);
 				while (idx != -1) 
 				{
-					page = page.Replace(s + s, s);
-					idx = page.IndexOf("//");
+					page = page.Substring(0, 1) + page.Substring(1).Replace(s + s, s);
+					idx = page.IndexOf(s + s, 1);
 				}
 			}
 
@@ -628,6 +635,9 @@ namespace Syvetix.Controls.HelpScreen
 
 			//Save the window's state
 			this.isShowing=false;
+
+			//Clear the reference to the dockingform
+			this.dockForm=null;
 		}
 		private void treeTOC_Click(object sender, System.EventArgs e)
 		{

@@ -95,13 +95,10 @@ namespace AxSHDocVw
 
 			this.load(URL);
 
-			// A new address drops the forward entries; the address already shown adds none.
-			if (this.current < 0 || (string)this.history[this.current] != URL)
-			{
-				this.history.RemoveRange(this.current + 1, this.history.Count - this.current - 1);
-				this.history.Add(URL);
-				this.current++;
-			}
+			// Every navigation adds an entry and drops the forward entries.
+			this.history.RemoveRange(this.current + 1, this.history.Count - this.current - 1);
+			this.history.Add(URL);
+			this.current++;
 		}
 
 		public void GoBack()
@@ -126,7 +123,11 @@ namespace AxSHDocVw
 
 		private void load(string path)
 		{
-			// Like the real browser, a missing file gives an error page.
+			// Like the real browser, a file URL loads its file and a missing file gives an error page.
+			if (path.StartsWith("file:"))
+			{
+				path = new Uri(path).LocalPath;
+			}
 			this.view.Text = File.Exists(path) ? File.ReadAllText(path) : "The page cannot be found: " + path;
 			this.locationURL = "file:///" + path.Replace('\\', '/').TrimStart('/');
 			this.complete.Start();

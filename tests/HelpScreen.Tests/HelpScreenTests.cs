@@ -233,6 +233,13 @@ namespace Syvetix.Controls.HelpScreen.Tests
 			this.help.ShowHelp("glossary");
 			pump();
 			Assert.Null(this.tree().SelectedNode);
+
+			// A link in a page comes as a file URL.
+			object o = null;
+			this.browser().Navigate(new Uri(Path.Combine(this.helpPath, "use.htm")).AbsoluteUri, ref o, ref o, ref o, ref o);
+			pump();
+			this.assertPage("use.htm");
+			Assert.Equal("Use", this.help.Text);
 		}
 
 		[Fact]
@@ -271,8 +278,13 @@ namespace Syvetix.Controls.HelpScreen.Tests
 			Assert.False(this.help.IsDisposed);
 			Assert.Equal(new Rectangle(300, 50, 600, 500), this.form.Bounds);
 
-			this.help.ToggleHelp("intro", this.form);
+			// A form moved after the close stays put when the help docks beside another.
+			this.form.Location = new Point(10, 20);
+			Form second = new Form();
+			this.help.ToggleHelp("intro", second);
 			Assert.True(this.help.Visible);
+			Assert.Equal(new Point(10, 20), this.form.Location);
+			second.Dispose();
 		}
 	}
 }

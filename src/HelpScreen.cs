@@ -261,11 +261,11 @@ namespace Syvetix.Controls.HelpScreen
 		{	
 			//Get the working area of the screen
 			//(The screen size less the task bar and other docked windows)
-			Rectangle form = Screen.GetWorkingArea(dockForm);
+			Rectangle workingArea = Screen.GetWorkingArea(dockForm);
 
 
 			//Size of the help window
-			Size previewSize = new Size(450, dockForm.Height);
+			Size helpSize = new Size(450, dockForm.Height);
 
 			//Store the form's state
 			this.prevLocation = dockForm.Location;
@@ -279,7 +279,7 @@ namespace Syvetix.Controls.HelpScreen
 			if(dockForm.WindowState != FormWindowState.Maximized)
 			{
 				//Calculate how far to the left your side docked windows can float
-				int sideDelta = (form.Right - (dockForm.Location.X + dockForm.Width + previewSize.Width));
+				int sideDelta = (workingArea.Right - (dockForm.Location.X + dockForm.Width + helpSize.Width));
 				
 				//If the window has to move over, do this
 				if (sideDelta<0)
@@ -288,16 +288,16 @@ namespace Syvetix.Controls.HelpScreen
 					int shift = Math.Abs(sideDelta);
 
 					//If the window's location is not greater than the shift, it cannot just be moved
-					if(shift > dockForm.Location.X - form.X)
+					if(shift > dockForm.Location.X - workingArea.X)
 					{
 						//But if the location of the window is less than the needed shift, move the location first.
 						//Then shrink the form
-						int delta = shift - (dockForm.Location.X - form.X);
+						int delta = shift - (dockForm.Location.X - workingArea.X);
 						// If the form is too close to the left edge to move far enough, it goes to
 						// the working area's left edge and shrinks by the rest. Example: working width
 						// 1280, form at x 100 and 900 wide: sideDelta is 1280 - (100 + 900 + 450) = -170,
 						// delta is 70, so the form ends 830 wide and the help window fills 830 to 1280.
-						dockForm.Location = new Point(form.X,dockForm.Location.Y);
+						dockForm.Location = new Point(workingArea.X,dockForm.Location.Y);
 						dockForm.Size = new Size(dockForm.Width - delta, dockForm.Height );
 					}
 					else
@@ -312,15 +312,15 @@ namespace Syvetix.Controls.HelpScreen
 			{
 				// A maximized form is given the working area left of the help window and taken out
 				// of the maximized state; its height is kept.
-				dockForm.Location = new Point(form.X, form.Y);
-				dockForm.Size = new Size(form.Width - previewSize.Width, dockForm.Height);
+				dockForm.Location = new Point(workingArea.X, workingArea.Y);
+				dockForm.Size = new Size(workingArea.Width - helpSize.Width, dockForm.Height);
 				dockForm.WindowState = FormWindowState.Normal;
 			}
 			dockForm.ResumeLayout();
 
 			this.SuspendLayout();
 			this.Location = new Point(dockForm.Location.X + dockForm.Width, dockForm.Location.Y);
-			this.Size = previewSize;
+			this.Size = helpSize;
 			this.ResumeLayout();
 
 		}

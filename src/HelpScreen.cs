@@ -601,9 +601,9 @@ namespace Syvetix.Controls.HelpScreen
 
 			// Leaving the contents releases the contents toggle and enables back and forward
 			// again.
-			toolBar1.Buttons[0].Pushed = false;
-			toolBar1.Buttons[1].Enabled = true;
-			toolBar1.Buttons[2].Enabled = true;
+			btnTOC.Pushed = false;
+			btnBack.Enabled = true;
+			btnForward.Enabled = true;
 		}
 		/// <summary>
 		/// Clean up any resources being used.

@@ -388,8 +388,7 @@ namespace Syvetix.Controls.HelpScreen
 			{
 				newAddr = new Uri(newAddr).LocalPath;
 			}
-			bool fExists = File.Exists(newAddr);
-			if (!fExists) 
+			if (!File.Exists(newAddr)) 
 			{
 				e.cancel = true;
 				displayTOC();
@@ -583,7 +582,7 @@ namespace Syvetix.Controls.HelpScreen
 					ref o, 
 					ref o);
 			}
-			catch (Exception e) {e.ToString();}
+			catch {}
 		}
 
 		private void displayHelp()
